@@ -97,6 +97,36 @@ namespace InternaModule
             return GetNextChapterParentID(ref position, ref ID);
         }
 
+        public override bool BBookSearch(string phrase, ref bool needReindex)
+        {
+            return BookSearch(phrase, ref needReindex);
+        }
+
+        public override bool BGetNextBookSearchResult(ref int position, ref BookSearchResult result)
+        {
+            return GetNextBookSearchResult(ref position, ref result);
+        }
+
+        public override void BDeleteBookSearchResults()
+        {
+            DeleteBookSearchResults();
+        }
+
+        public override void BRebuildIndex()
+        {
+            RebuildIndex();
+        }
+
+        public override void BBreakIndexing()
+        {
+            BreakIndexing();
+        }
+
+        public override bool BGetIndexingProgress(ref int type, ref int position, ref int maxPosition)
+        {
+            return GetIndexingProgress(ref type, ref position, ref maxPosition);
+        }
+
         public override int BOOKID
         {
             get { return ModuleConfiguration.BOOKID; }
