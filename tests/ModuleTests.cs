@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using CommonModule;
-using InternaModule;
 using PluginBase;
 using Xunit;
 
