@@ -132,10 +132,12 @@ namespace InternaModule.Tests
         [Fact]
         public void ReinitRestartsTheServerOnTheCurrentBook()
         {
-            Book("Rozdzial.1", "1 Serce\nserce");
+            string first = Book("Rozdzial.1", "1 Serce\nserce");
+            string second = Book("Rozdzial.2", "2 Nerki\nnerki");
+            Environment.SetEnvironmentVariable("INTERNA_DATA", first);
             ModuleConfiguration module = new ModuleConfiguration();
             Assert.Single(module.GetSearchHits("serce"));
-            Book("Rozdzial.2", "2 Nerki\nnerki");
+            Environment.SetEnvironmentVariable("INTERNA_DATA", second);
 
             Assert.Empty(module.GetSearchHits("$reinit$"));
             Assert.Empty(module.GetSearchHits("serce"));
