@@ -243,7 +243,6 @@ namespace InternaModule
                                             {
                                                 string name = new string(searchResult.UrlPtr);
                                                 string desc = new string(searchResult.TitlePtr);
-                                                string rank = searchResult.Score.ToString();
                                                 InternaTypes.ContentType type = InternaTypes.ContentType.Movie;
                                                 // A "mov" marker in the URL is replaced with the
                                                 // localized movie word, so the Movie check below can
@@ -258,9 +257,7 @@ namespace InternaModule
                                                     type = InternaTypes.ContentType.Picture;
                                                 else if (name.Contains(CommonModule.Properties.Resources.Movie))
                                                     type = InternaTypes.ContentType.Movie;
-                                                     string contentType = "";
-
-                                                     contentType = EnumDescription.GetDescription(type) + " "; 
+                                                     string contentType = EnumDescription.GetDescription(type) + " "; 
                                                      
                                                      if (type == InternaTypes.ContentType.Chapter) {
                                                         // For a chapter, the text after the first dot of the
@@ -271,7 +268,7 @@ namespace InternaModule
                                                      } 
 
                                                      int firstSpace = desc.IndexOf(" "); 
-                                                     string description = "";
+                                                     string description;
                                                      // The first word of the title is dropped only when
                                                      // there is a space and the name is longer than four
                                                      // characters; the remaining text keeps its leading
