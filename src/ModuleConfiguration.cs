@@ -257,14 +257,14 @@ namespace InternaModule
                                                     type = InternaTypes.ContentType.Picture;
                                                 else if (name.Contains(CommonModule.Properties.Resources.Movie))
                                                     type = InternaTypes.ContentType.Movie;
-                                                     string contentType = EnumDescription.GetDescription(type) + " "; 
+                                                     string label = EnumDescription.GetDescription(type) + " "; 
                                                      
                                                      if (type == InternaTypes.ContentType.Chapter) {
                                                         // For a chapter, the text after the first dot of the
                                                         // name is appended; for "Rozdzial.12", the result is
                                                         // "12". With no dot, IndexOf gives -1 and the whole
                                                         // name is appended.
-                                                        contentType += name.Substring (name.IndexOf (".") + 1, name.Length - name.IndexOf (".") - 1);
+                                                        label += name.Substring (name.IndexOf (".") + 1, name.Length - name.IndexOf (".") - 1);
                                                      } 
 
                                                      int firstSpace = desc.IndexOf(" "); 
@@ -285,7 +285,7 @@ namespace InternaModule
                                                      // and marked with "..". With the limit of 128, a
                                                      // 200-character description keeps its first 128
                                                      // characters.
-                                                     contentType += (description.Length > MAX_DESC_LEN) ? description.Substring(0, MAX_DESC_LEN) + ".." : description;
+                                                     label += (description.Length > MAX_DESC_LEN) ? description.Substring(0, MAX_DESC_LEN) + ".." : description;
                                                     
                                                 // Each "/" in the path becomes "/?", and the query
                                                 // is appended after "&" so the target page can
@@ -295,7 +295,7 @@ namespace InternaModule
                                                 // position - 1 and position are passed as the hit's
                                                 // range, taken from the enumerator's counter after
                                                 // the call.
-                                                PluginBase.SearchHit hit = new PluginBase.SearchHit(contentType, name, "", position - 1, position, -1);
+                                                PluginBase.SearchHit hit = new PluginBase.SearchHit(label, name, "", position - 1, position, -1);
                                                 result.Add(hit);
                                             }
                                             // The native result set is released only after it has
@@ -335,12 +335,12 @@ namespace InternaModule
             // The server is started and stopped on a separate MTA thread. The caller pumps Windows
             // messages every 10 ms until that thread ends, so the UI stays responsive while the
             // call waits.
-            Thread t1 = new Thread(action.Invoke);
-            t1.SetApartmentState(ApartmentState.MTA);
-            t1.Start();
+            Thread thread = new Thread(action.Invoke);
+            thread.SetApartmentState(ApartmentState.MTA);
+            thread.Start();
             // This loop also ends only when the thread reaches the Stopped state, which makes
             // startThread synchronous for its caller.
-            while (t1.ThreadState != ThreadState.Stopped)
+            while (thread.ThreadState != ThreadState.Stopped)
             {
                 System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(10);
